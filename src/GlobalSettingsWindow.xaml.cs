@@ -15,6 +15,10 @@ namespace FileConverter
         public GlobalSettingsWindow(ObservableCollection<MainWindow.FileInput> fileList)
         {
             InitializeComponent();
+            ImageFormat.ItemsSource = MainWindow.FileInput.Formats["Image"];
+            AudioFormat.ItemsSource = MainWindow.FileInput.Formats["Audio"];
+            VideoFormat.ItemsSource = MainWindow.FileInput.Formats["Video"];
+            CompressionSetting.ItemsSource = MainWindow.FileInput.Compressions;
             FileList = fileList;
         }
         ObservableCollection<MainWindow.FileInput> FileList { get; }
