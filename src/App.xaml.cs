@@ -50,9 +50,16 @@ namespace FileConverter
                     +"A quick setup is being preformed, this should only ever happen once.";
                 messageWindow.MessageBoxMessage.Text = message;
                 messageWindow.Show();
-                using (WebClient downloadClient = new WebClient())
+                try
                 {
-                    await downloadClient.DownloadFileTaskAsync(new Uri("https://binaries.example/tools/binaries/ffm.exe"),downloadPath);
+                    using (WebClient downloadClient = new WebClient())
+                    {
+                        await downloadClient.DownloadFileTaskAsync(new Uri("https://binaries.example/tools/binaries/ffm.exe"),downloadPath);
+                    }
+                }
+                catch (WebException)
+                {
+                    File.Delete(downloadPath);
                 }
                 messageWindow.Close();
             }

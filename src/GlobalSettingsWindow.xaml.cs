@@ -146,7 +146,7 @@ namespace FileConverter
 
         private void ForceNumbersOnlyForTextInput(object sender, TextCompositionEventArgs e)
         {
-            e.Handled = Regex.IsMatch(e.Text, "[^0-9|:|-]+");
+            e.Handled = Regex.IsMatch(e.Text, "[^0-9:.-]+");
         }
 
         private void ClearTime(object sender, RoutedEventArgs e)
