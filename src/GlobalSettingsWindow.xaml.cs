@@ -69,8 +69,7 @@ namespace FileConverter
                 file.CompressionSelectedId = CompressionSetting.SelectedIndex == -1 ? file.CompressionSelectedId : CompressionSetting.SelectedIndex;
             }
             
-            MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
-            mainWindow.DataContext = FileList.ToList();
+            Application.Current.MainWindow.DataContext = FileList.ToList();
             Close();
         }
 
@@ -116,8 +115,7 @@ namespace FileConverter
                 }
             }
 
-            MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
-            mainWindow.DataContext = FileList.ToList();
+            Application.Current.MainWindow.DataContext = FileList.ToList();
             Close();
         }
         
