@@ -121,14 +121,14 @@ namespace FileConverter
         
         private void DisplayType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int fileIndex = DisplayType.SelectedIndex;
-            if (fileIndex == 0)
+            int typeIndex = DisplayType.SelectedIndex;
+            if (typeIndex == 0)
             {
                 ImageGrid.Visibility = Visibility.Visible;
                 AudioGrid.Visibility = Visibility.Hidden;
                 VideoGrid.Visibility = Visibility.Hidden;
             }
-            else if (fileIndex == 1)
+            else if (typeIndex == 1)
             {
                 ImageGrid.Visibility = Visibility.Hidden;
                 AudioGrid.Visibility = Visibility.Visible;
